@@ -1,0 +1,5 @@
+using LORDELIX.Reflection;
+
+namespace LORDELIX.IO
+{
+}
