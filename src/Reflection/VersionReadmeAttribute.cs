@@ -7,6 +7,7 @@ namespace LORDELIX.Reflection
     /// 版本说明。
     /// </summary>
     [CodeHistory("2009-10-2", "王华")]
+    [CodeHistory("2009-9-15", "王伟")]
     [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true, Inherited = false)]
     public sealed class VersionReadmeAttribute : Attribute, IComparable<VersionReadmeAttribute>
     {
