@@ -86,9 +86,10 @@ namespace LORDELIX.Licence
             {
                 return OSMethod.EmptyDateTime;
             }
-            // Only the stamp part is decoded. This requires a licence to be present, because a
-            // stamp-only record returns the empty time.
-            return DataConvert.ToDateTime(r.Substring(0, 14), 14);
+            // The first 14 characters are the encrypted stamp; they are decrypted before the
+            // date is read. This requires a licence to be present, because a stamp-only record
+            // returns the empty time.
+            return DataConvert.ToDateTime(DataConvert.GetDecryptString(r.Substring(0, 14)), 14);
         }
 
         private static LicenceBuffer licenceBuffer = null;
