@@ -62,9 +62,8 @@ namespace LORDELIX.Reflection
                 nonsupportElemDict.Add(type.FullName, ns);
             }
 
-            // Returns true when the member has no NonsupportAttribute, and false when it is
-            // marked.
-            return !ns.ContainsKey(memberName);
+            // Returns true when the member is marked with NonsupportAttribute.
+            return ns.ContainsKey(memberName);
         }
 
         /// <summary>
