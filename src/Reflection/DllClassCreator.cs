@@ -65,7 +65,12 @@ namespace LORDELIX.Reflection
                     {
                         // An interface parent matches types that list it among their implemented
                         // interfaces. A class parent matches through IsSubclassOf, which excludes
-                        // the parent type itself.
+                        // the parent type itself. Abstract classes and interfaces cannot be
+                        // created and are passed over.
+                        if (type.IsAbstract)
+                        {
+                            continue;
+                        }
                         if (typeof(ParentT).IsInterface)
                         {
                             _interfaces = type.GetInterfaces();
@@ -134,8 +139,8 @@ namespace LORDELIX.Reflection
             else
                 dlls = Directory.GetFiles(DirectoryFile.GetValidPath(dllPath), searchPattern);
 
-            // The first match in file and type order wins, so the result depends on the order
-            // Directory.GetFiles returns.
+            // The first type in file and type order that can be created wins, so the result
+            // depends on the order Directory.GetFiles returns.
             for (int i = 0; i < dlls.GetLength(0); i++)
             {
                 _assembly = GetAssembly(dlls[i]);
@@ -144,6 +149,10 @@ namespace LORDELIX.Reflection
                     _types = _assembly.GetTypes();
                     foreach (Type type in _types)
                     {
+                        if (type.IsAbstract)
+                        {
+                            continue;
+                        }
                         if (typeof(ParentT).IsInterface)
                         {
                             _interfaces = type.GetInterfaces();

@@ -37,6 +37,12 @@ namespace NI.Tests
     }
 
     [CodeHistory("2026-12-13", "开发者")]
+    public abstract class AbstractPlugin : PluginBase, IPlugin
+    {
+        public abstract string Name { get; }
+    }
+
+    [CodeHistory("2026-12-13", "开发者")]
     public class FirstPlugin : PluginBase, IPlugin
     {
         public string Name { get { return "first"; } }
@@ -321,8 +327,10 @@ namespace NI.Tests
             Assert.IsType<FirstPlugin>(DllClassCreator.FindAndCreateObjs<PluginBase>(folder).Single());
             Assert.IsType<FirstPlugin>(DllClassCreator.FindAndCreateObj<IPlugin>(folder, "*.dll"));
             Assert.Null(DllClassCreator.FindAndCreateObj<IPlugin>(folder, "*.txt"));
-            Assert.Equal(new[] { typeof(FirstPlugin) }, DllClassCreator.FindSubClasses<IPlugin>(folder));
-            Assert.Equal(typeof(FirstPlugin), DllClassCreator.FindSubClass<PluginBase>(dll));
+            // 抽象类不能创建对象，在查找并创建时跳过；只查找类型时照样返回。
+            Assert.IsType<FirstPlugin>(DllClassCreator.FindAndCreateObj<PluginBase>(dll));
+            Assert.Equal(new[] { typeof(AbstractPlugin), typeof(FirstPlugin) }, DllClassCreator.FindSubClasses<IPlugin>(folder));
+            Assert.Equal(typeof(AbstractPlugin), DllClassCreator.FindSubClass<PluginBase>(dll));
             Assert.Null(DllClassCreator.FindSubClass<Unrelated>(folder, "*.*"));
             Assert.IsType<FirstPlugin>(DllClassCreator.FindAndCreateObj(dll, "NI.Tests.FirstPlugin"));
             Assert.Null(DllClassCreator.FindAndCreateObj(dll, "NI.Tests.Missing"));
