@@ -19,8 +19,7 @@ namespace LORDELIX.Reflection
         /// </summary>
         static NonsupportExplain()
         {
-            // The cache is created before Check. The cache itself is not locked, so concurrent
-            // first lookups of a type can both try to Add and one will throw.
+            // The cache is created before Check. Lookups lock the class while they fill it.
             nonsupportElemDict = new Dictionary<string, Dictionary<string, string>>();
             AssemblyWork.Check();
         }
@@ -38,9 +37,9 @@ namespace LORDELIX.Reflection
             foreach(MemberAttributeInfo attr in attrs)
             {
                 NonsupportAttribute a = attr.Attribute as NonsupportAttribute;
-                // Keyed by member name alone, so overloads or same-named members that carry the
-                // attribute make Add throw on the duplicate name.
-                map.Add(attr.MemberInfo.Name, a.Explanation);
+                // Keyed by member name alone, so for marked overloads the last explanation read
+                // is kept.
+                map[attr.MemberInfo.Name] = a.Explanation;
             }
             return map;
         }
@@ -56,10 +55,13 @@ namespace LORDELIX.Reflection
             Dictionary<string, string> ns;
             // The cache is keyed by FullName, so types of the same name from different assemblies
             // share one entry.
-            if (!nonsupportElemDict.TryGetValue(type.FullName, out ns))
+            lock (typeof(NonsupportExplain))
             {
-                ns = GetNonsupports(type);
-                nonsupportElemDict.Add(type.FullName, ns);
+                if (!nonsupportElemDict.TryGetValue(type.FullName, out ns))
+                {
+                    ns = GetNonsupports(type);
+                    nonsupportElemDict.Add(type.FullName, ns);
+                }
             }
 
             // Returns true when the member is marked with NonsupportAttribute.
@@ -97,10 +99,13 @@ namespace LORDELIX.Reflection
         public static string GetNonsupportExplanation(Type type, string memberName)
         {
             Dictionary<string, string> ns;
-            if (!nonsupportElemDict.TryGetValue(type.FullName, out ns))
+            lock (typeof(NonsupportExplain))
             {
-                ns = GetNonsupports(type);
-                nonsupportElemDict.Add(type.FullName, ns);
+                if (!nonsupportElemDict.TryGetValue(type.FullName, out ns))
+                {
+                    ns = GetNonsupports(type);
+                    nonsupportElemDict.Add(type.FullName, ns);
+                }
             }
 
             string v = "";

@@ -63,6 +63,16 @@ namespace NI.Tests
         public void Open()
         {
         }
+
+        [Nonsupport("暂不支持发送数字。")]
+        public void Send(int value)
+        {
+        }
+
+        [Nonsupport("暂不支持发送文本。")]
+        public void Send(string text)
+        {
+        }
     }
 
     /// <summary>
@@ -343,6 +353,14 @@ namespace NI.Tests
             Assert.False(NonsupportExplain.IsSuspensory(new Device(), "Remark"));
             Assert.Equal("暂不支持串口。", NonsupportExplain.GetNonsupportExplanation(new Device(), "Port"));
             Assert.Equal("", NonsupportExplain.GetNonsupportExplanation(typeof(Device), "Remark"));
+            Assert.True(NonsupportExplain.IsSuspensory(typeof(Device), "Send"));
+
+            // 几个线程同时首次查询同一个类型。
+            for (int i = 0; i < 20; i++)
+            {
+                Type type = AssemblyWork.GetDynamicType(typeof(Device), "Dynamic.Device" + i);
+                System.Threading.Tasks.Parallel.For(0, 4, j => Assert.True(NonsupportExplain.IsSuspensory(type, "Port")));
+            }
         }
 
         [Fact]
