@@ -38,9 +38,9 @@ namespace LORDELIX.Reflection
         /// <param name="formatString">格式化字符串。</param>
         internal static int GetFormatStringArgumentCount(string formatString)
         {
-            // The count is the last placeholder's index plus one, so "{0} of {1}" gives 2.
-            // Unmatched braces, or a format specifier such as "{0:N2}", make Convert throw and the
-            // count 0.
+            // The count is the highest placeholder's index plus one, so "{1} of {0}" gives 2.
+            // An alignment or format specifier such as "{0:N2}" is cut off the index, and an
+            // escaped "{{" is skipped. Unmatched braces make Convert throw and the count 0.
             try
             {
                 int result = 0;
@@ -49,8 +49,13 @@ namespace LORDELIX.Reflection
                 // and the loop ends.
                 while (offset++ >= 0)
                 {
-                    int offset2 = formatString.IndexOf('}', offset);
-                    result = Convert.ToInt32(formatString.Substring(offset, offset2 - offset)) + 1;
+                    if (formatString[offset] == '{')
+                    {
+                        offset = formatString.IndexOf('{', offset + 1);
+                        continue;
+                    }
+                    int offset2 = formatString.IndexOfAny(new char[] { '}', ',', ':' }, offset);
+                    result = Math.Max(result, Convert.ToInt32(formatString.Substring(offset, offset2 - offset)) + 1);
                     offset = formatString.IndexOf('{', offset2);
                 }
                 return result;
@@ -100,8 +105,9 @@ namespace LORDELIX.Reflection
                     attribute = Reflector.FindAttribute(messageEnum, typeof(MessageAttribute)) as MessageAttribute;
                     if (attribute != null)
                     {
+                        // An aliased value repeats its name; the members after it are still read.
                         if (messages.ContainsKey(messagesEnumType.FullName + "." + messageEnum.ToString()))
-                            break;
+                            continue;
                         else
                             messages[messagesEnumType.FullName + "." + messageEnum.ToString()] = attribute;
                     }

@@ -23,6 +23,10 @@ namespace NI.Tests
         [Message("{0} 与 {1}", MessageLevel.Warning)]
         Pair,
         NoMessage,
+        [Message("{1} 在 {0} 前")]
+        Reversed,
+        [Message("{0:N2} 元 {{1}}")]
+        Price,
     }
 
     [CodeHistory("2026-12-13", "开发者")]
@@ -221,6 +225,8 @@ namespace NI.Tests
             Assert.Equal("对不起，消息或提示文本的格式或参数个数不正确。", Messages.GetMessage(SoftError.InvalidParameter, "x"));
             Assert.Equal("对不起，没有相应的消息或提示文本。", Messages.GetMessage(TestMessage.NoMessage));
             Assert.Equal("a 与 b", Messages.GetMessage(TestMessage.Pair, "a", "b"));
+            Assert.Equal("b 在 a 前", Messages.GetMessage(TestMessage.Reversed, "a", "b"));
+            Assert.Equal("3.50 元 {1}", Messages.GetMessage(TestMessage.Price, 3.5));
             Assert.Equal(MessageLevel.Warning, Messages.GetLevel(TestMessage.Pair));
             Assert.Equal(MessageLevel.Unclassified, Messages.GetLevel(TestMessage.NoMessage));
             Messages.ExtractMessages(typeof(SoftError));
