@@ -182,9 +182,8 @@ namespace LORDELIX.IO
             lock (typeof(TextFileLog))
             {
                 string fileFullName = GetCurrentLogFile();
-                // The file name is worked out at write time, so in time-based modes buffered text
-                // goes to the file for the current period, not the period in which it was
-                // buffered.
+                // The file name is worked out at write time, so the text goes to the file for the
+                // current period.
                 StreamWriter sw = new StreamWriter(fileFullName, true, Encoding.Default);
                 sw.WriteLine(log);
                 sw.Close();
@@ -219,8 +218,12 @@ namespace LORDELIX.IO
             lock (typeof(TextFileLog))
             {
                 LogBufferItem lf;
-                // The buffer is keyed by the base name, not the dated file name, so one buffer
-                // spans a change of period.
+                // The buffer is keyed by the base name, not the dated file name. When the period
+                // or the name has changed, the old buffer is flushed to its own file first.
+                if (logBufferDict.TryGetValue(fileFullName, out lf) && lf.LogFileFullNmae != GetCurrentLogFile())
+                {
+                    FlushBuffer();
+                }
                 if (!logBufferDict.TryGetValue(fileFullName, out lf))
                 {
                     lf = new LogBufferItem();
@@ -259,9 +262,11 @@ namespace LORDELIX.IO
                 LogBufferItem lf;
                 if (logBufferDict.TryGetValue(fileFullName, out lf))
                 {
-                    // An existing buffer always ends with a newline, and WriteLine adds another,
-                    // so a flush leaves one blank line.
-                    DirectWrite(lf.Logs.ToString());
+                    // The buffer goes to the file recorded when it was created. It always ends
+                    // with a newline, and WriteLine adds another, so a flush leaves one blank line.
+                    StreamWriter sw = new StreamWriter(lf.LogFileFullNmae, true, Encoding.Default);
+                    sw.WriteLine(lf.Logs.ToString());
+                    sw.Close();
                     logBufferDict.Remove(fileFullName);
                 }
             }
@@ -291,7 +296,6 @@ namespace LORDELIX.IO
                 foreach (LogBufferItem lf in logBufferDict.Values)
                 {
                     // This writes to the file name recorded when each buffer was created.
-                    // FlushBuffer and Write instead use the current period's name.
                     StreamWriter sw = new StreamWriter(lf.LogFileFullNmae, true, Encoding.Default);
                     sw.WriteLine(lf.Logs.ToString());
                     sw.Close();

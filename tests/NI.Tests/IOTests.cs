@@ -375,6 +375,32 @@ namespace NI.Tests
             new TextFileLog(logs, LogFileNameMode.Month).DirectWrite("按月");
             Assert.Equal("按天", ReadLog(logs + DateTime.Now.ToString("yyyyMMdd") + ".log").Trim());
             Assert.Equal("按月", ReadLog(logs + DateTime.Now.ToString("yyyyMM") + ".log").Trim());
+
+            // 换一个相差 26 小时的时区，本地日期必然变了：前一天缓冲的行写入前一天的文件。
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            try
+            {
+                SetTimeZone("Etc/GMT+12");
+                string days = Path.Combine(dir, "logs", "days");
+                string yesterday = days + DateTime.Now.ToString("yyyyMMdd") + ".log";
+                TextFileLog daily = new TextFileLog(days, LogFileNameMode.Day);
+                daily.Write("前一天");
+                SetTimeZone("Pacific/Kiritimati");
+                daily.Write("后一天");
+                daily.FlushBuffer();
+                Assert.Equal("前一天", ReadLog(yesterday).Trim());
+                Assert.Equal("后一天", ReadLog(days + DateTime.Now.ToString("yyyyMMdd") + ".log").Trim());
+            }
+            finally
+            {
+                SetTimeZone(zone);
+            }
+        }
+
+        private static void SetTimeZone(string zone)
+        {
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
         }
 
         [Fact]
