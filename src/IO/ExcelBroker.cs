@@ -271,10 +271,11 @@ namespace LORDELIX.IO
                 return;
             }
 
+            // A new Excel process is started on every call, so the one an earlier Open started
+            // is closed and quit first.
+            this.Close();
             this.OpenedExcelFile = DataConvert.TrimNull(excelFile);
 
-            // A new Excel process is started on every call. Calling Open twice without Close
-            // replaces the references to the earlier instance, and that instance is never quit.
             Type comTypeExcel = Type.GetTypeFromProgID("Excel.Application");
             this.excelApplication = Activator.CreateInstance(comTypeExcel);
 
@@ -314,6 +315,7 @@ namespace LORDELIX.IO
             {
                 this.currentWorkbooks.GetType().InvokeMember("Close", BindingFlags.InvokeMethod,
                     null, this.currentWorkbooks, null);
+                this.currentWorkbooks = null;
             }
             if (this.excelApplication != null)
             {
