@@ -232,27 +232,38 @@ namespace LORDELIX.IO
             // MB file takes four reads.
             long copyLength = 50 * 1024 * 1024;//50M
             FileStream fsRead = new FileStream(source, FileMode.Open, FileAccess.ReadWrite, FileShare.None);
-            if (fsRead.Length < copyLength)
+            FileStream fsWrite = null;
+            // Both streams are closed even when the copy fails.
+            try
             {
-                copyLength = fsRead.Length;
+                if (fsRead.Length < copyLength)
+                {
+                    copyLength = fsRead.Length;
+                }
+                fsWrite = new FileStream(destination, FileMode.Create, FileAccess.ReadWrite, FileShare.None);
+
+                // For an empty file the buffer is zero length, the loop never runs, and an empty
+                // destination is created.
+                byte[] bt = new byte[copyLength];
+                int icbBuf;
+
+                long position = 0;
+                while (position < fsRead.Length)
+                {
+                    icbBuf = fsRead.Read(bt, 0, bt.Length);
+                    fsWrite.Write(bt, 0, icbBuf);
+                    position = position + icbBuf;
+                }
+                bt = null;
             }
-            FileStream fsWrite = new FileStream(destination, FileMode.Create, FileAccess.ReadWrite, FileShare.None);
-
-            // For an empty file the buffer is zero length, the loop never runs, and an empty
-            // destination is created.
-            byte[] bt = new byte[copyLength];
-            int icbBuf;
-
-            long position = 0;
-            while (position < fsRead.Length)
+            finally
             {
-                icbBuf = fsRead.Read(bt, 0, bt.Length);
-                fsWrite.Write(bt, 0, icbBuf);
-                position = position + icbBuf;
+                fsRead.Close();
+                if (fsWrite != null)
+                {
+                    fsWrite.Close();
+                }
             }
-            fsRead.Close();
-            fsWrite.Close();
-            bt = null;
 
             fileInfo = new FileInfo(source);
             FileInfo destFile = new FileInfo(destination);
@@ -385,13 +396,20 @@ namespace LORDELIX.IO
             fileTemp += rd.Next(10000).ToString() + ".tmp";
             FileStream fileStream = File.Open(fileTemp, FileMode.Create, FileAccess.ReadWrite);
 
-            bytesCopied = responseStream.Read(buffer, 0, 4096);
-            while (bytesCopied > 0)
+            // The temp file is closed even when the response breaks off.
+            try
             {
-                fileStream.Write(buffer, 0, bytesCopied);
                 bytesCopied = responseStream.Read(buffer, 0, 4096);
+                while (bytesCopied > 0)
+                {
+                    fileStream.Write(buffer, 0, bytesCopied);
+                    bytesCopied = responseStream.Read(buffer, 0, 4096);
+                }
             }
-            fileStream.Close();
+            finally
+            {
+                fileStream.Close();
+            }
 
             // File.Move fails when the destination exists, so the old file is deleted first.
             if (File.Exists(file)) HardDeleteFile(file);
