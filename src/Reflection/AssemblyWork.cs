@@ -254,13 +254,12 @@ namespace LORDELIX.Reflection
                 AssemblyName[] an = null;
                 try
                 {
-                    // An assembly whose references cannot be read is skipped whole, including
-                    // itself, because of the continue.
+                    // An assembly whose references cannot be read is still kept itself.
                     an = ass[i].GetReferencedAssemblies();
                 }
                 catch
                 {
-                    continue;
+                    an = new AssemblyName[] { };
                 }
 
                 for(int j = 0; j < an.Length; j++)
