@@ -15,11 +15,14 @@ namespace LORDELIX.IO
         {
             get
             {
-                // The lazy creation has no lock, so two threads reading Instance for the first
-                // time can each create an object.
-                if (instance == null)
+                // The lazy creation is locked, so threads reading Instance for the first time
+                // share one object.
+                lock (typeof(KeyValueConfigBase<T>))
                 {
-                    instance = Activator.CreateInstance<T>();
+                    if (instance == null)
+                    {
+                        instance = Activator.CreateInstance<T>();
+                    }
                 }
                 return KeyValueConfigBase<T>.instance;
             }
