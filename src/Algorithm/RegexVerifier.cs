@@ -50,7 +50,7 @@ namespace LORDELIX.Algorithm
 				switch (m.Value)
 				{
 					case "?":
-						return ".?";
+						return ".";
 					case "*":
 						return ".*";
 				}

@@ -49,7 +49,7 @@ namespace LORDELIX.Algorithm
 				switch (m.Value)
 				{
 					case "?":
-						return ".?";
+						return ".";
 					case "*":
 						return ".*";
 				}
@@ -66,7 +66,8 @@ namespace LORDELIX.Algorithm
 		/// <returns></returns>
 		public static bool IsDate(string str)
 		{
-			return Regex.Match(str, "^[0-9-: ]*$").Success;
+			DateTime date;
+			return Regex.Match(str, "^[0-9-: ]*$").Success && DateTime.TryParse(str, out date);
 		}
 
 		/// <summary>
