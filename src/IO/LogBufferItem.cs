@@ -16,7 +16,7 @@ namespace LORDELIX.IO
             // The buffer's age is counted from creation, not from the last write. A steady stream
             // still flushes once the timeout passes.
             CreateTime = DateTime.Now;
-            LogFileFullNmae = "";
+            LogFileFullName = "";
         }
 
         /// <summary>
@@ -37,7 +37,7 @@ namespace LORDELIX.IO
         /// <summary>
         /// 日志文件的路径和名称
         /// </summary>
-        internal string LogFileFullNmae { get; set; }
+        internal string LogFileFullName { get; set; }
 
         /// <summary>
         /// 指示日志缓冲区是否超时。

@@ -220,14 +220,14 @@ namespace LORDELIX.IO
                 LogBufferItem lf;
                 // The buffer is keyed by the base name, not the dated file name. When the period
                 // or the name has changed, the old buffer is flushed to its own file first.
-                if (logBufferDict.TryGetValue(fileFullName, out lf) && lf.LogFileFullNmae != GetCurrentLogFile())
+                if (logBufferDict.TryGetValue(fileFullName, out lf) && lf.LogFileFullName != GetCurrentLogFile())
                 {
                     FlushBuffer();
                 }
                 if (!logBufferDict.TryGetValue(fileFullName, out lf))
                 {
                     lf = new LogBufferItem();
-                    lf.LogFileFullNmae = GetCurrentLogFile();
+                    lf.LogFileFullName = GetCurrentLogFile();
                     logBufferDict.Add(fileFullName, lf);
                 }
 
@@ -238,7 +238,7 @@ namespace LORDELIX.IO
                     //写日志并弹出该日志
                     lf.Logs.Append(log);
                     DirectWrite(lf.Logs.ToString());
-                    // Removing the entry means the LogFileFullNmae recorded at creation is
+                    // Removing the entry means the LogFileFullName recorded at creation is
                     // refreshed on the next buffer.
                     logBufferDict.Remove(fileFullName);
                 }
@@ -264,7 +264,7 @@ namespace LORDELIX.IO
                 {
                     // The buffer goes to the file recorded when it was created. It always ends
                     // with a newline, and WriteLine adds another, so a flush leaves one blank line.
-                    StreamWriter sw = new StreamWriter(lf.LogFileFullNmae, true, Encoding.Default);
+                    StreamWriter sw = new StreamWriter(lf.LogFileFullName, true, Encoding.Default);
                     sw.WriteLine(lf.Logs.ToString());
                     sw.Close();
                     logBufferDict.Remove(fileFullName);
@@ -296,7 +296,7 @@ namespace LORDELIX.IO
                 foreach (LogBufferItem lf in logBufferDict.Values)
                 {
                     // This writes to the file name recorded when each buffer was created.
-                    StreamWriter sw = new StreamWriter(lf.LogFileFullNmae, true, Encoding.Default);
+                    StreamWriter sw = new StreamWriter(lf.LogFileFullName, true, Encoding.Default);
                     sw.WriteLine(lf.Logs.ToString());
                     sw.Close();
                 }
