@@ -312,7 +312,7 @@ namespace LORDELIX.Reflection
             byte[] pubKeyToken = a.GetName().GetPublicKeyToken();
             Assembly[] ass = GetAssemblys();
             List<Assembly> list = new List<Assembly>();
-            for (int i = 0; i < ass.GetLength(0); i++)
+            for (int i = 0; i < ass.Length; i++)
             {
                 byte[] pk = ass[i].GetName().GetPublicKeyToken();
                 // Unsigned assemblies have a null token and can only qualify through the
@@ -470,7 +470,7 @@ namespace LORDELIX.Reflection
             // the order from GetAssemblys is not fixed, several such assemblies give an
             // unpredictable choice.
             Assembly[] ass = GetDHAssemblys();
-            for (int i = 0; i < ass.GetLength(0); i++)
+            for (int i = 0; i < ass.Length; i++)
             {
                 object[] attrs = ass[i].GetCustomAttributes(typeof(ApplicationVersionAttribute), true);
                 if ((attrs != null) && (attrs.Length > 0))

@@ -55,7 +55,7 @@ namespace LORDELIX.Reflection
 
             List<ParentT> objs = new List<ParentT>();
 
-            for (int i = 0; i < dlls.GetLength(0); i++)
+            for (int i = 0; i < dlls.Length; i++)
             {
                 _assembly = GetAssembly(dlls[i]);
                 if (_assembly != null)
@@ -141,7 +141,7 @@ namespace LORDELIX.Reflection
 
             // The first type in file and type order that can be created wins, so the result
             // depends on the order Directory.GetFiles returns.
-            for (int i = 0; i < dlls.GetLength(0); i++)
+            for (int i = 0; i < dlls.Length; i++)
             {
                 _assembly = GetAssembly(dlls[i]);
                 if (_assembly != null)
@@ -220,7 +220,7 @@ namespace LORDELIX.Reflection
 
             // Only types are collected and nothing is created, so abstract types and types without
             // a parameterless constructor are also returned.
-            for (int i = 0; i < dlls.GetLength(0); i++)
+            for (int i = 0; i < dlls.Length; i++)
             {
                 _assembly = GetAssembly(dlls[i]);
                 if (_assembly != null)
@@ -283,7 +283,7 @@ namespace LORDELIX.Reflection
                 dlls = Directory.GetFiles(DirectoryFile.GetValidPath(dllPath), searchPattern);
 
             // Returns the first matching type in file and type order, or null if there is none.
-            for (int i = 0; i < dlls.GetLength(0); i++)
+            for (int i = 0; i < dlls.Length; i++)
             {
                 _assembly = GetAssembly(dlls[i]);
                 if (_assembly != null)

@@ -41,8 +41,7 @@ namespace LORDELIX.Reflection
 		{
 			get
 			{
-				// GetLength(0) equals Length for this one-dimensional array.
-				return attributes.GetLength(0);
+				return attributes.Length;
 			}
 		}
 
