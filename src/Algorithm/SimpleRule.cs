@@ -178,7 +178,7 @@ namespace LORDELIX.Algorithm
 				}
 				else if (c[i] > 32 && c[i] < 127)
 				{
-					c[i] = (char)((char)c[i] + 65248);
+					c[i] = (char)(c[i] + 65248);
 				}
 			}
 			return new string(c);

@@ -905,7 +905,7 @@ namespace LORDELIX.IO
             // A2:B4. An empty table throws in GetCellName or gives a range ending above the start
             // row.
             this.SetChart(chartIndex, GetCellName(rowNum, colNum), 
-                LORDELIX.IO.ExcelBroker.GetCellName(isFillHead ? rowNum + dt.Rows.Count : rowNum + dt.Rows.Count - 1,
+                GetCellName(isFillHead ? rowNum + dt.Rows.Count : rowNum + dt.Rows.Count - 1,
                     colNum + dt.Columns.Count - 1));
         }
 

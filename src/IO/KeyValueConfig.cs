@@ -54,10 +54,7 @@ namespace LORDELIX.IO
                     // attribute instance, so later uses of that instance see it.
                     if (_keyValueConfigAttribute.Name.Trim() == "")
                     {
-                        if (_memberAttributeInfo.MemberInfo is FieldInfo)
-                            _keyValueConfigAttribute.Name = (_memberAttributeInfo.MemberInfo as FieldInfo).Name;
-                        else
-                            _keyValueConfigAttribute.Name = (_memberAttributeInfo.MemberInfo as PropertyInfo).Name;
+                        _keyValueConfigAttribute.Name = _memberAttributeInfo.MemberInfo.Name;
                     }
 
                     // The member's declared type controls how the stored string is converted.
@@ -120,10 +117,7 @@ namespace LORDELIX.IO
                     _keyValueConfigAttribute = _memberAttributeInfo.Attribute as KeyValueConfigAttribute;
                     if (_keyValueConfigAttribute.Name.Trim() == "")
                     {
-                        if (_memberAttributeInfo.MemberInfo is FieldInfo)
-                            _keyValueConfigAttribute.Name = (_memberAttributeInfo.MemberInfo as FieldInfo).Name;
-                        else
-                            _keyValueConfigAttribute.Name = (_memberAttributeInfo.MemberInfo as PropertyInfo).Name;
+                        _keyValueConfigAttribute.Name = _memberAttributeInfo.MemberInfo.Name;
                     }
 
                     memberValue = Reflector.GetValue(_memberAttributeInfo.MemberInfo, obj);

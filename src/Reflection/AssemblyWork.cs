@@ -740,7 +740,7 @@ namespace LORDELIX.Reflection
                 aName.Name = "DynamicCreateType";
                 // With RunAndSave the assembly can be saved but is never collected, so frequent
                 // calls grow the domain.
-                AssemblyBuilder ab = System.Threading.Thread.GetDomain().DefineDynamicAssembly(aName, AssemblyBuilderAccess.RunAndSave);
+                AssemblyBuilder ab = Thread.GetDomain().DefineDynamicAssembly(aName, AssemblyBuilderAccess.RunAndSave);
                 ModuleBuilder mb = ab.DefineDynamicModule("DynamicCreateType");
                 // Without defined constructors, TypeBuilder emits a default constructor that calls
                 // the base one. The base type therefore needs an accessible parameterless

@@ -9,8 +9,8 @@ namespace LORDELIX.Reflection
     /// 代码修改历史特性类，用于标记目标的修改历史，可标记多个。
     /// </summary>
     [CodeHistory("2009-10-1", "王明")]
-    [AttributeUsage(((((AttributeTargets.Class | AttributeTargets.Struct) | 
-        AttributeTargets.Enum) | AttributeTargets.Constructor) | AttributeTargets.Method) 
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | 
+        AttributeTargets.Enum | AttributeTargets.Constructor | AttributeTargets.Method 
         | AttributeTargets.Property | AttributeTargets.Field | AttributeTargets.Event | 
         AttributeTargets.Interface | AttributeTargets.Delegate, AllowMultiple = true, Inherited = false)]
     public class CodeHistoryAttribute : Attribute, IComparable<CodeHistoryAttribute>
