@@ -254,7 +254,6 @@ namespace LORDELIX.IO
                     fsWrite.Write(bt, 0, icbBuf);
                     position = position + icbBuf;
                 }
-                bt = null;
             }
             finally
             {
@@ -399,11 +398,11 @@ namespace LORDELIX.IO
             // The temp file is closed even when the response breaks off.
             try
             {
-                bytesCopied = responseStream.Read(buffer, 0, 4096);
+                bytesCopied = responseStream.Read(buffer, 0, buffer.Length);
                 while (bytesCopied > 0)
                 {
                     fileStream.Write(buffer, 0, bytesCopied);
-                    bytesCopied = responseStream.Read(buffer, 0, 4096);
+                    bytesCopied = responseStream.Read(buffer, 0, buffer.Length);
                 }
             }
             finally

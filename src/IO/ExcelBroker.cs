@@ -685,17 +685,14 @@ namespace LORDELIX.IO
                 null, objBorders, new object[] { 3 });
             oBorderItem.GetType().InvokeMember("Weight", BindingFlags.SetProperty, null, oBorderItem, new object[] { top });
             //设置左边框
-            oBorderItem = null;
             oBorderItem = objBorders.GetType().InvokeMember("Item", BindingFlags.GetProperty,
                 null, objBorders, new object[] { 1 });
             oBorderItem.GetType().InvokeMember("Weight", BindingFlags.SetProperty, null, oBorderItem, new object[] { left });
             //设置底部边框
-            oBorderItem = null;
             oBorderItem = objBorders.GetType().InvokeMember("Item", BindingFlags.GetProperty,
                 null, objBorders, new object[] { 4 });
             oBorderItem.GetType().InvokeMember("Weight", BindingFlags.SetProperty, null, oBorderItem, new object[] { bottom });
             //设置右边框
-            oBorderItem = null;
             oBorderItem = objBorders.GetType().InvokeMember("Item", BindingFlags.GetProperty,
                 null, objBorders, new object[] { 2 });
             oBorderItem.GetType().InvokeMember("Weight", BindingFlags.SetProperty, null, oBorderItem, new object[] { right });

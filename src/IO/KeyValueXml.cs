@@ -172,7 +172,7 @@ namespace LORDELIX.IO
 		{
 			get
 			{
-				string v = "";
+				string v;
 				if (keyValues.TryGetValue(key, out v))
 				{
 					return v;

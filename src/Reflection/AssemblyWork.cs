@@ -232,9 +232,9 @@ namespace LORDELIX.Reflection
         /// <returns>当前域应用程序已读取其程序集的数组。</returns>
         public static Assembly[] GetAssemblys()
         {
-            // This starts as an empty array, so a failure returns empty instead of null and
-            // callers can loop over the result without a null check.
-            Assembly[] ass = new Assembly[] { };
+            // A failure returns an empty array instead of null, so callers can loop over the result
+            // without a null check.
+            Assembly[] ass;
             try
             {
                 ass = AppDomain.CurrentDomain.GetAssemblies();
@@ -734,8 +734,6 @@ namespace LORDELIX.Reflection
             // assembly per type and nothing is reused.
             lock (typeof(AssemblyWork))
             {
-                Type t = null;
-
                 AssemblyName aName = new AssemblyName();
                 aName.Name = "DynamicCreateType";
                 // With RunAndSave the assembly can be saved but is never collected, so frequent
@@ -756,8 +754,7 @@ namespace LORDELIX.Reflection
                     }
                 }
 
-                t = tb.CreateType();
-                return t;
+                return tb.CreateType();
             }
         }
 

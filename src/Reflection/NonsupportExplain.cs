@@ -108,7 +108,7 @@ namespace LORDELIX.Reflection
                 }
             }
 
-            string v = "";
+            string v;
             // An unmarked or unknown member gives "" rather than null.
             if (ns.TryGetValue(memberName, out v))
             {
