@@ -119,9 +119,9 @@ namespace LORDELIX.IO
             {
                 if (File.Exists(file))
                 {
-                    FileInfo kl = new FileInfo(file);
-                    kl.Attributes = FileAttributes.Normal;
-                    kl.Delete();
+                    FileInfo fileInfo = new FileInfo(file);
+                    fileInfo.Attributes = FileAttributes.Normal;
+                    fileInfo.Delete();
                 }
             }
             catch (Exception ee)
@@ -245,14 +245,14 @@ namespace LORDELIX.IO
                 // For an empty file the buffer is zero length, the loop never runs, and an empty
                 // destination is created.
                 byte[] bt = new byte[copyLength];
-                int icbBuf;
+                int bytesRead;
 
                 long position = 0;
                 while (position < fsRead.Length)
                 {
-                    icbBuf = fsRead.Read(bt, 0, bt.Length);
-                    fsWrite.Write(bt, 0, icbBuf);
-                    position = position + icbBuf;
+                    bytesRead = fsRead.Read(bt, 0, bt.Length);
+                    fsWrite.Write(bt, 0, bytesRead);
+                    position = position + bytesRead;
                 }
             }
             finally

@@ -412,13 +412,13 @@ namespace LORDELIX.IO
                 null, Cells, new object[] { rowNum, colNum });
             // The cell is wrapped in a one-cell Range so that Value2 can be read from it. Value2
             // returns dates and currency as plain doubles, not as DateTime or decimal.
-            object objCellRow = this.currentWorksheet.GetType().InvokeMember("Range", BindingFlags.GetProperty,
+            object objCellRange = this.currentWorksheet.GetType().InvokeMember("Range", BindingFlags.GetProperty,
                 null, this.currentWorksheet, new object[] { objCell, objCell });
-            object ret = objCellRow.GetType().InvokeMember("Value2", BindingFlags.GetProperty,
-                null, objCellRow, null);
+            object ret = objCellRange.GetType().InvokeMember("Value2", BindingFlags.GetProperty,
+                null, objCellRange, null);
             Cells = null;
             objCell = null;
-            objCellRow = null;
+            objCellRange = null;
 
             return ret;
         }
@@ -573,17 +573,17 @@ namespace LORDELIX.IO
                 null, this.currentWorksheet, null);
             object objCell = Cells.GetType().InvokeMember("Item", BindingFlags.GetProperty,
                 null, Cells, new object[] { rowNum, colNum });
-            object objCellRow = this.currentWorksheet.GetType().InvokeMember("Range", BindingFlags.GetProperty,
+            object objCellRange = this.currentWorksheet.GetType().InvokeMember("Range", BindingFlags.GetProperty,
                 null, this.currentWorksheet, new object[] { objCell, objCell });
             // ColumnWidth is set on a one-cell range, so it changes the width of the whole column;
             // RowHeight likewise changes the whole row.
-            objCellRow.GetType().InvokeMember("ColumnWidth", BindingFlags.SetProperty,
-                null, objCellRow, new object[] { width });
-            objCellRow.GetType().InvokeMember("RowHeight", BindingFlags.SetProperty,
-                null, objCellRow, new object[] { height });
+            objCellRange.GetType().InvokeMember("ColumnWidth", BindingFlags.SetProperty,
+                null, objCellRange, new object[] { width });
+            objCellRange.GetType().InvokeMember("RowHeight", BindingFlags.SetProperty,
+                null, objCellRange, new object[] { height });
             Cells = null;
             objCell = null;
-            objCellRow = null;
+            objCellRange = null;
         }
 
         /// <summary>
@@ -622,9 +622,9 @@ namespace LORDELIX.IO
                 null, this.currentWorksheet, null);
             object objCell = Cells.GetType().InvokeMember("Item", BindingFlags.GetProperty,
                     null, Cells, new object[] { rowNum, colNum });
-            object objCellRow = this.currentWorksheet.GetType().InvokeMember("Range", BindingFlags.GetProperty,
+            object objCellRange = this.currentWorksheet.GetType().InvokeMember("Range", BindingFlags.GetProperty,
                 null, this.currentWorksheet, new object[] { objCell, objCell });
-            object objFont = objCellRow.GetType().InvokeMember("Font", BindingFlags.GetProperty, null, objCellRow, null);
+            object objFont = objCellRange.GetType().InvokeMember("Font", BindingFlags.GetProperty, null, objCellRange, null);
             objFont.GetType().InvokeMember("Name", BindingFlags.SetProperty, null, objFont, new object[] { fontName});
             objFont.GetType().InvokeMember("Size", BindingFlags.SetProperty, null, objFont, new object[] { fontSize});
             // The bool is passed to Excel's Underline property as it stands; no underline style
@@ -634,7 +634,7 @@ namespace LORDELIX.IO
             objFont.GetType().InvokeMember("Italic", BindingFlags.SetProperty, null, objFont, new object[] { fontItalic});
             Cells = null;
             objCell = null;
-            objCellRow = null;
+            objCellRange = null;
             objFont = null;
         }
 
@@ -676,10 +676,10 @@ namespace LORDELIX.IO
                 null, this.currentWorksheet, null);
             object objCell = Cells.GetType().InvokeMember("Item", BindingFlags.GetProperty,
                     null, Cells, new object[] { rowNum, colNum });
-            object objCellRow = this.currentWorksheet.GetType().InvokeMember("Range", BindingFlags.GetProperty,
+            object objCellRange = this.currentWorksheet.GetType().InvokeMember("Range", BindingFlags.GetProperty,
                 null, this.currentWorksheet, new object[] { objCell, objCell });
             //设置边框
-            object objBorders = objCellRow.GetType().InvokeMember("Borders", BindingFlags.GetProperty, null, objCellRow, null);
+            object objBorders = objCellRange.GetType().InvokeMember("Borders", BindingFlags.GetProperty, null, objCellRange, null);
             //设置顶部边框
             object oBorderItem = objBorders.GetType().InvokeMember("Item", BindingFlags.GetProperty, 
                 null, objBorders, new object[] { 3 });
@@ -699,7 +699,7 @@ namespace LORDELIX.IO
 
             Cells = null;
             objCell = null;
-            objCellRow = null;
+            objCellRange = null;
             objBorders = null;
             oBorderItem = null;
         }

@@ -319,17 +319,17 @@ namespace LORDELIX.Reflection
                 // attribute.
                 if ((pk != null) && (pk.Length == pubKeyToken.Length))
                 {
-                    bool flag = false;
+                    bool differs = false;
                     for (int j = 0; j < pubKeyToken.Length; j++)
                     {
                         if (pubKeyToken[j] != pk[j])
                         {
-                            flag = true;
+                            differs = true;
                             break;
                         }
                     }
                    
-                    if (!flag)
+                    if (!differs)
                     {
                         list.Add(ass[i]);
                         continue;
@@ -363,18 +363,17 @@ namespace LORDELIX.Reflection
             byte[] pk = assembly.GetName().GetPublicKeyToken();
             if ((pk != null) && (pk.Length == pubKeyToken.Length))
             {
-                // Here the flag means match, which is the reverse of the flag in GetDHAssemblys.
-                bool flag = true;
+                bool matches = true;
                 for (int j = 0; j < pubKeyToken.Length; j++)
                 {
                     if (pubKeyToken[j] != pk[j])
                     {
-                        flag = false;
+                        matches = false;
                         break;
                     }
                 }
 
-                if (flag)
+                if (matches)
                 {
                     return true;
                 }
@@ -446,11 +445,11 @@ namespace LORDELIX.Reflection
                     for (int j = 0; j < mais[i].Count; j++)
                     {
                         // The cast assumes every attribute the search returns is a
-                        // CodeHistoryAttribute; any other kind leaves him null and throws on the
+                        // CodeHistoryAttribute; any other kind leaves history null and throws on the
                         // next line.
-                        CodeHistoryAttribute him = mais[i].Attributes[j] as CodeHistoryAttribute;
-                        him.MemberInfo = mais[i].MemberInfo;
-                        list.Add(him);
+                        CodeHistoryAttribute history = mais[i].Attributes[j] as CodeHistoryAttribute;
+                        history.MemberInfo = mais[i].MemberInfo;
+                        list.Add(history);
                     }
                 }
             }
