@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Collections.Generic;
 using LORDELIX.Reflection;
 
 namespace LORDELIX.IO

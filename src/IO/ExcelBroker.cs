@@ -1,7 +1,6 @@
 namespace LORDELIX.IO
 {
 	using System;
-	using LORDELIX;
 	using LORDELIX.Reflection;
 	using System.Reflection;
 	using System.Data;

@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using System.Security;
 using LORDELIX.Reflection;
 
 namespace LORDELIX.IO

@@ -1,5 +1,4 @@
 using System;
-using LORDELIX;
 using LORDELIX.Reflection;
 
 namespace LORDELIX.IO
